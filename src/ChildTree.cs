@@ -52,10 +52,14 @@ public class ChildTree : MonoBehaviour
         xmlNode = node;
         _gameItemsConfig = gameItemsConfig;
         _gameItemConfigIndex = gameItemConfigIndex;
-        // typeIndex is the config whose name equals the node's "type" attribute, or -1 when none
-        // does. It supplies the limits and flags used for rows. _gameItemConfigIndex supplies the
-        // element names, the default titles and the group button.
+        // typeIndex is the config whose name equals the node's "type" attribute, or
+        // _gameItemConfigIndex when none does. It supplies the limits and flags used for rows.
+        // _gameItemConfigIndex supplies the element names, the default titles and the group button.
         typeIndex = GetGroupIdByName(GetAttributeValue(node, "type"));
+        if (typeIndex < 0)
+        {
+            typeIndex = _gameItemConfigIndex;
+        }
 
         Prepare();
         mTreeView.Clear();
@@ -95,10 +99,10 @@ public class ChildTree : MonoBehaviour
 
         // A maxItemsInGroup of zero or less means no limit. A full group gets only a log message
         // and no new item.
-        if (_gameItemsConfig[_gameItemConfigIndex].maxItemsInGroup > 0
-            && parentGroupXml.ChildNodes.Count >= _gameItemsConfig[_gameItemConfigIndex].maxItemsInGroup)
+        if (_gameItemsConfig[typeIndex].maxItemsInGroup > 0
+            && parentGroupXml.ChildNodes.Count >= _gameItemsConfig[typeIndex].maxItemsInGroup)
         {
-            print("Šioje grupėje gali būti ne daugiau negu " + _gameItemsConfig[_gameItemConfigIndex].maxItemsInGroup.ToString() + " elementų");
+            print("Šioje grupėje gali būti ne daugiau negu " + _gameItemsConfig[typeIndex].maxItemsInGroup.ToString() + " elementų");
             return;
         }
 

@@ -27,7 +27,8 @@ public class Main : MonoBehaviour
     public void EditGame()
     {
         string type = game.DocumentElement.GetAttribute("type");
-        childTree.BuildTree(game.DocumentElement, gameItemsConfig, gameItemsConfig.FindIndex(config => config.name == type));
+        // The first config serves a game whose type names none.
+        childTree.BuildTree(game.DocumentElement, gameItemsConfig, System.Math.Max(0, gameItemsConfig.FindIndex(config => config.name == type)));
     }
 
     void OnApplicationQuit()

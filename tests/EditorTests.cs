@@ -49,6 +49,7 @@ public class EditorTests : IDisposable
     {
         Assert.Equal(Opened, Open().Draw());
         Assert.Equal(Rows("1  - Q1", "2    A1 [x] Teisingas atsakymas", "3    A2 [ ] Teisingas atsakymas", "4    [+]", "5  + Q2", "6  +"), scene.Run("expand 1"));
+        Assert.Equal(Opened, Open(Game.Replace(" type=\"quiz\"", "")).Draw());
     }
 
     [Fact]
