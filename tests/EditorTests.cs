@@ -93,8 +93,8 @@ public class EditorTests : IDisposable
     public void DragMovesRowAndElementAndStopsBeforeAddRow()
     {
         Assert.Equal(Rows("1  + Q2", "2  + Q1", "3  +"), Open().Run("drag 2 0"));
-        Assert.Equal(Opened, scene.Run("drag 1 9"));
-        Assert.Equal("Q2", SavedValue("question[2]/@title"));
+        Assert.Equal(scene.Draw(), scene.Run("drag 2 9"));
+        Assert.Equal("Q2", SavedValue("question[1]/@title"));
     }
 
     [Fact]
