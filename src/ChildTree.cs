@@ -95,7 +95,7 @@ public class ChildTree : MonoBehaviour
     void AddNewGroupItem(string type, TreeList parentItem)
     {
         // The TreeList's parent object holds the group row, whose xmlNode is the group element.
-        XmlElement parentGroupXml = (XmlElement)parentItem.transform.parent.GetComponent<TreeItem>().xmlNode;
+        XmlElement parentGroupXml = parentItem.transform.parent.GetComponent<TreeItem>().xmlNode;
 
         // A maxItemsInGroup of zero or less means no limit. A full group gets only a log message
         // and no new item.
@@ -133,7 +133,7 @@ public class ChildTree : MonoBehaviour
             print(GetAttributeValue(itemNode, "correct"));
             // Only the exact string "True" marks a correct answer. A missing attribute reads as ""
             // and leaves the toggle off.
-            itemComponent.toggle.isOn = (GetAttributeValue(itemNode, "correct") == "True" ? true : false);
+            itemComponent.toggle.isOn = GetAttributeValue(itemNode, "correct") == "True";
             itemComponent.SetTypeLabel(StringsDictionaryLoader.Instance.GetString("ui", "Correct answer"));
         }
 
@@ -151,7 +151,7 @@ public class ChildTree : MonoBehaviour
 
         // The "+" button exists whenever this runs, because its click is the only caller. That is
         // why the shift is always -1.
-        TreeViewItem item = AddGroup(groupName, node, -1);
+        AddGroup(groupName, node, -1);
     }
 
     TreeViewItem AddGroup(string title, XmlElement xmlGroupNode, int indexShift = 0)
@@ -336,8 +336,6 @@ public class ChildTree : MonoBehaviour
                 break;
             case CustomEvent.AddItemListClicked:
                 {
-                    int param1 = (int)param;
-
                     AddNewGroupItem("", item.ParentTreeList);
                 }
                 break;
@@ -394,11 +392,11 @@ public class ChildTree : MonoBehaviour
         }
         prepared = true;
 
-        mTreeView.OnTreeListAddOneItem = new System.Action<TreeList>(OnTreeListAddOneItem);
-        mTreeView.OnTreeListDeleteOneItem = new System.Action<TreeList>(OnTreeListDeleteOneItem);
-        mTreeView.OnItemExpandBegin = new System.Action<TreeViewItem>(OnItemExpandBegin);
-        mTreeView.OnItemCollapseBegin = new System.Action<TreeViewItem>(OnItemCollapseBegin);
-        mTreeView.OnItemCustomEvent = new System.Action<TreeViewItem, CustomEvent, object>(OnItemCustomEvent);
+        mTreeView.OnTreeListAddOneItem = OnTreeListAddOneItem;
+        mTreeView.OnTreeListDeleteOneItem = OnTreeListDeleteOneItem;
+        mTreeView.OnItemExpandBegin = OnItemExpandBegin;
+        mTreeView.OnItemCollapseBegin = OnItemCollapseBegin;
+        mTreeView.OnItemCustomEvent = OnItemCustomEvent;
 
         mTreeView.InitView();
     }
