@@ -174,17 +174,17 @@ public class ChildTree : MonoBehaviour
 
     public void AddGroupMenu(TreeViewItem item)
     {
-        TreeViewItem item1 = item.ChildTree.AppendItem("ItemPrefabAddList");
-        print(item1);
-        TreeItem itemComponent = item1.GetComponent<TreeItem>();
+        TreeViewItem addListItem = item.ChildTree.AppendItem("ItemPrefabAddList");
+        print(addListItem);
+        TreeItem itemComponent = addListItem.GetComponent<TreeItem>();
         itemComponent.SetItemInfo("", "", ItemType.AddBtnList);
         itemComponent.ClearListButtons();
         itemComponent.AddListButton("               +               ");
     }
     private void AddGroupButton()
     {
-        TreeViewItem item1 = mTreeView.AppendItem("ItemPrefabAddOne");
-        TreeItem itemComponent = item1.GetComponent<TreeItem>();
+        TreeViewItem addButtonItem = mTreeView.AppendItem("ItemPrefabAddOne");
+        TreeItem itemComponent = addButtonItem.GetComponent<TreeItem>();
         itemComponent.SetItemInfo("+", "", ItemType.AddBtn);
     }
 
