@@ -55,7 +55,7 @@ public class ChildTree : MonoBehaviour
         // typeIndex is the config whose name equals the node's "type" attribute, or
         // _gameItemConfigIndex when none does. It supplies the limits and flags used for rows.
         // _gameItemConfigIndex supplies the element names, the default titles and the group button.
-        typeIndex = GetGroupIdByName(GetAttributeValue(node, "type"));
+        typeIndex = GetConfigIdByName(GetAttributeValue(node, "type"));
         if (typeIndex < 0)
         {
             typeIndex = _gameItemConfigIndex;
@@ -349,12 +349,12 @@ public class ChildTree : MonoBehaviour
     }
     //=== callbacks end===//
 
-    string GetGroupNameById(int id)
+    string GetConfigNameById(int id)
     {
         return _gameItemsConfig[id].name;
     }
 
-    int GetGroupIdByName(string name)
+    int GetConfigIdByName(string name)
     {
         for (int i = 0; i < _gameItemsConfig.Count; i++)
         {
