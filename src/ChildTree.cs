@@ -156,8 +156,7 @@ public class ChildTree : MonoBehaviour
 
     TreeViewItem AddGroup(string title, XmlElement xmlGroupNode, int indexShift = 0)
     {
-        int i = mTreeView.ItemCount + indexShift;
-        TreeViewItem item = mTreeView.InsertItem(i, "ItemPrefab1");
+        TreeViewItem item = mTreeView.InsertItem(mTreeView.ItemCount + indexShift, "ItemPrefab1");
         TreeItem itemComponent = item.GetComponent<TreeItem>();
         itemComponent.SetItemInfo(title, "", ItemType.Group);
         itemComponent.maxTitleLength = _gameItemsConfig[typeIndex].maxQuestionChars;
@@ -204,10 +203,9 @@ public class ChildTree : MonoBehaviour
             return;
         }
 
-        GameObject curSelectButton = EventSystem.current.currentSelectedGameObject;
         // Deletion happens only while the selected UI object is this row itself. Pressing Delete
         // while focus is elsewhere removes nothing.
-        if (curSelectButton == item.gameObject)
+        if (EventSystem.current.currentSelectedGameObject == item.gameObject)
         {
             // The XML element and the tree row are removed together so that the description
             // matches the tree.
@@ -260,10 +258,9 @@ public class ChildTree : MonoBehaviour
 
     void OnTreeListAddOneItem(TreeList treeList)
     {
-        int parentItemCount = treeList.ItemCount;
         TreeViewItem parentItem = treeList.ParentTreeItem;
 
-        if (parentItemCount > 0 && parentItem != null)
+        if (treeList.ItemCount > 0 && parentItem != null)
         {
             TreeItem boundItem = parentItem.GetComponent<TreeItem>();
             boundItem.SetExpandBtnVisible(true);
@@ -273,10 +270,9 @@ public class ChildTree : MonoBehaviour
 
     void OnTreeListDeleteOneItem(TreeList treeList)
     {
-        int parentItemCount = treeList.ItemCount;
         TreeViewItem parentItem = treeList.ParentTreeItem;
 
-        if (parentItemCount == 0 && parentItem != null)
+        if (treeList.ItemCount == 0 && parentItem != null)
         {
             parentItem.GetComponent<TreeItem>().SetExpandBtnVisible(false);
         }
