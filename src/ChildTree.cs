@@ -102,7 +102,7 @@ public class ChildTree : MonoBehaviour
         if (_gameItemsConfig[typeIndex].maxItemsInGroup > 0
             && parentGroupXml.ChildNodes.Count >= _gameItemsConfig[typeIndex].maxItemsInGroup)
         {
-            print("Šioje grupėje gali būti ne daugiau negu " + _gameItemsConfig[typeIndex].maxItemsInGroup.ToString() + " elementų");
+            print("Šioje grupėje gali būti ne daugiau negu " + _gameItemsConfig[typeIndex].maxItemsInGroup + " elementų");
             return;
         }
 
